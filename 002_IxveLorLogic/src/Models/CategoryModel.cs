@@ -1,0 +1,11 @@
+using IxveLor.Logic.Models.Base;
+
+namespace IxveLor.Logic.Models
+{
+    /// <summary>
+    /// Carries only the base Id and Name.
+    /// </summary>
+    public class CategoryModel : BaseModel
+    {
+    }
+}

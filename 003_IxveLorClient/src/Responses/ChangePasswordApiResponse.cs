@@ -1,0 +1,11 @@
+using IxveLor.Client.Responses.Base;
+
+namespace IxveLor.Client.Responses;
+
+/// <summary>
+/// Change password request response, which wraps the originally designed response structure
+/// and is trying to transform the structure to match the API's desired structure.
+/// </summary>
+public class ChangePasswordApiResponse : BaseApiResponse<string>
+{
+}

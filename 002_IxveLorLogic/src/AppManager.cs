@@ -83,7 +83,7 @@ namespace IxveLor.Logic
             {
                 // A success without a token falls through to the error result rather than
                 // reporting a signed-in user.
-                case LoginOutcome.Success when user?.Token != null:
+                case LoginOutcome.Authenticated when user?.Token != null:
                     {
                         if (rememberMe)
                         {

@@ -40,8 +40,7 @@ namespace IxveLor.ViewModels
 		public bool IsProcessing { get => _isProcessing; set { _isProcessing = value; OnPropertyChanged(nameof(IsProcessing)); } }
 		public int? CountdownValue { get => _countdownValue; set { _countdownValue = value; OnPropertyChanged(nameof(CountdownValue)); } }
 		/// <summary>
-		/// Values below 1 are stored as null so the badge hides. Note that null++ stays null, so
-		/// EmergenciesCount++ in DeclareEmergencyAsync cannot start counting from null.
+		/// Values below 1 are stored as null so the badge hides.
 		/// </summary>
 		public int? EmergenciesCount { get => _emergenciesCount; set { _emergenciesCount = value is < 1 ? null : value; OnPropertyChanged(nameof(EmergenciesCount)); } }
 		public bool IsLoggedOff { get => _isLoggedOff; set { _isLoggedOff = value; OnPropertyChanged(nameof(IsLoggedOff)); } }
@@ -84,7 +83,7 @@ namespace IxveLor.ViewModels
 		{
 			ConfirmDialogView confirmDialog = Program.ServiceProvider.GetRequiredService<ConfirmDialogView>();
 			confirmDialog.ShowDialog("If you log out you will NOT receive Emergency Alerts.", "Log off", "Stay logged");
-			if (confirmDialog.Result == DialogResult.Ok)
+			if (confirmDialog.Result == ConfirmDialogView.ConfirmDialogResult.Ok)
 			{
 				_appManager.Logout();
 				IsLoggedOff = true;
@@ -236,7 +235,7 @@ namespace IxveLor.ViewModels
 
 			if (response.IsSucceeded)
 			{
-				EmergenciesCount++;
+				EmergenciesCount = (EmergenciesCount ?? 0) + 1;
 				MessageBox.Show("Emergency Declared!!", "IxveLor", MessageBoxButton.OK, MessageBoxImage.Information);
 				// After success the selection goes back to the first entries ("Select" for
 				// category).

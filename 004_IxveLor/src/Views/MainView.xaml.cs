@@ -1,6 +1,10 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
+using System.Media;
 using System.Windows;
+using IxveLor.Logic;
+using IxveLor.Logic.Models;
 using IxveLor.Windows;
 using Microsoft.Extensions.DependencyInjection;
 using IxveLor.ViewModels;
@@ -9,9 +13,101 @@ namespace IxveLor.Views
 {
     public partial class MainView
     {
+        /// <summary>
+        /// Follows the view model; once logged off, the window closes without the exit prompt.
+        /// </summary>
+        public bool IsLoggedOff => (DataContext as MainViewModel)?.IsLoggedOff == true;
+
+        private static EmergencyChecker EmergencyChecker => Program.ServiceProvider.GetRequiredService<EmergencyChecker>();
+
         public MainView()
         {
             InitializeComponent();
+
+            DataContextChanged += (sender, e) =>
+            {
+                if (e.NewValue is MainViewModel viewModel)
+                {
+                    viewModel.PropertyChanged += OnViewModelPropertyChanged;
+                }
+            };
+
+            // While this window is open, the checker's events drive the alert window and the
+            // connection state.
+            EmergencyChecker.ActiveEmergenciesReceived += OnActiveEmergenciesReceived;
+            EmergencyChecker.EmergenciesResolved += OnEmergenciesResolved;
+            EmergencyChecker.ConnectionLost += OnConnectionLost;
+            EmergencyChecker.ConnectionEstablished += OnConnectionEstablished;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            EmergencyChecker.ActiveEmergenciesReceived -= OnActiveEmergenciesReceived;
+            EmergencyChecker.EmergenciesResolved -= OnEmergenciesResolved;
+            EmergencyChecker.ConnectionLost -= OnConnectionLost;
+            EmergencyChecker.ConnectionEstablished -= OnConnectionEstablished;
+
+            base.OnClosed(e);
+        }
+
+        /// <summary>
+        /// On log off the emergency checks stop, this window closes and the sign-in window opens.
+        /// </summary>
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(MainViewModel.IsLoggedOff) && IsLoggedOff)
+            {
+                EmergencyChecker.Stop();
+                Close();
+                Program.ServiceProvider.GetRequiredService<LoginView>().Show();
+            }
+        }
+
+        /// <summary>
+        /// Raised on a thread-pool thread; the alert window is fed on the UI thread. A new
+        /// emergency sounds the alert when the sound setting is on.
+        /// </summary>
+        private void OnActiveEmergenciesReceived(ActiveEmergency[] emergencies, bool hasNew)
+        {
+            Dispatcher.InvokeAsync(() =>
+            {
+                if (hasNew && Program.ServiceProvider.GetRequiredService<SettingsManager>().IsSoundEnabled)
+                {
+                    SystemSounds.Exclamation.Play();
+                }
+
+                Program.ServiceProvider.GetRequiredService<EmergencyNotificationView>().ShowActiveEmergencies(emergencies
+                    .Select(emergency => new ActiveEmergencyViewModel
+                    {
+                        Id = emergency.Id,
+                        OrganizationName = emergency.OrganizationName,
+                        CategoryName = emergency.CategoryName
+                    })
+                    .ToArray());
+            });
+        }
+
+        private void OnEmergenciesResolved()
+        {
+            Dispatcher.InvokeAsync(() => Program.ServiceProvider.GetRequiredService<EmergencyNotificationView>().Hide());
+        }
+
+        private void OnConnectionLost()
+        {
+            Dispatcher.InvokeAsync(() => SetConnectionLost(true));
+        }
+
+        private void OnConnectionEstablished()
+        {
+            Dispatcher.InvokeAsync(() => SetConnectionLost(false));
+        }
+
+        private void SetConnectionLost(bool isConnectionLost)
+        {
+            if (DataContext is MainViewModel viewModel)
+            {
+                viewModel.IsConnectionLost = isConnectionLost;
+            }
         }
 
         public void ShowWithOrganisations()
@@ -80,8 +176,7 @@ namespace IxveLor.Views
                 return;
             }
 
-            // The close is cancelled first. Only the dialog's choice can shut the app down, and
-            // Shutdown ends the app even though this close is cancelled.
+            // The close is cancelled first. Only the dialog's choice can shut the app down.
             e.Cancel = true;
 
             var dlg = Program.ServiceProvider.GetRequiredService<ConfirmDialogView>();
@@ -102,6 +197,9 @@ namespace IxveLor.Views
                 return;
             }
 
+            // This window closes now: Shutdown closes every window again and would otherwise
+            // bring this prompt back.
+            e.Cancel = false;
             Application.Current.Shutdown();
         }
 

@@ -59,6 +59,21 @@ IResult Error(int status, string message) => Results.Json(new { Message = messag
 
 IResult Unauthorized() => Error(StatusCodes.Status401Unauthorized, "Authorization has been denied for this request.");
 
+// One list of an organisation the signed-in user belongs to.
+IResult OrganisationList(HttpRequest request, string orgId, Func<SeedOrganisation, object> list)
+{
+    SeedUser? user = SessionUser(request);
+    if (user == null)
+    {
+        return Unauthorized();
+    }
+
+    SeedOrganisation? organisation = MemberOrganisation(user, orgId);
+    return organisation == null
+        ? Error(StatusCodes.Status404NotFound, "Organisation not found.")
+        : Results.Ok(list(organisation));
+}
+
 app.MapPost("v3/platform/user/login/v2", (LoginRequest body) =>
 {
     SeedUser? user = seed.Users.FirstOrDefault(u =>
@@ -118,32 +133,10 @@ app.MapGet("v3/platform/{userId:int}/org-list", (int userId, HttpRequest request
 });
 
 app.MapGet("v3/org/{orgId}/locations", (string orgId, HttpRequest request) =>
-{
-    SeedUser? user = SessionUser(request);
-    if (user == null)
-    {
-        return Unauthorized();
-    }
-
-    SeedOrganisation? organisation = MemberOrganisation(user, orgId);
-    return organisation == null
-        ? Error(StatusCodes.Status404NotFound, "Organisation not found.")
-        : Results.Ok(organisation.Locations);
-});
+    OrganisationList(request, orgId, organisation => organisation.Locations));
 
 app.MapGet("v3/org/{orgId}/emergency/categories", (string orgId, HttpRequest request) =>
-{
-    SeedUser? user = SessionUser(request);
-    if (user == null)
-    {
-        return Unauthorized();
-    }
-
-    SeedOrganisation? organisation = MemberOrganisation(user, orgId);
-    return organisation == null
-        ? Error(StatusCodes.Status404NotFound, "Organisation not found.")
-        : Results.Ok(organisation.Categories);
-});
+    OrganisationList(request, orgId, organisation => organisation.Categories));
 
 app.MapPost("v3/org/{orgId}/emergency", (string orgId, DeclareRequest body, HttpRequest request) =>
 {

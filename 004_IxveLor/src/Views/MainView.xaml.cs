@@ -51,13 +51,15 @@ namespace IxveLor.Views
         }
 
         /// <summary>
-        /// On log off the emergency checks stop, this window closes and the sign-in window opens.
+        /// On log off the emergency checks stop, the alert window and this window close and the
+        /// sign-in window opens.
         /// </summary>
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(MainViewModel.IsLoggedOff) && IsLoggedOff)
             {
                 EmergencyChecker.Stop();
+                Program.ServiceProvider.GetRequiredService<EmergencyNotificationView>().Hide();
                 Close();
                 Program.ServiceProvider.GetRequiredService<LoginView>().Show();
             }

@@ -20,6 +20,15 @@ namespace IxveLor.Views
 
         private static EmergencyChecker EmergencyChecker => Program.ServiceProvider.GetRequiredService<EmergencyChecker>();
 
+        /// <summary>
+        /// Shown while this window is hidden by Minimize; a click on it brings the window back.
+        /// </summary>
+        private readonly System.Windows.Forms.NotifyIcon _notifyIcon = new System.Windows.Forms.NotifyIcon
+        {
+            Icon = System.Drawing.SystemIcons.Application,
+            Text = "IxveLor"
+        };
+
         public MainView()
         {
             InitializeComponent();
@@ -38,6 +47,8 @@ namespace IxveLor.Views
             EmergencyChecker.EmergenciesResolved += OnEmergenciesResolved;
             EmergencyChecker.ConnectionLost += OnConnectionLost;
             EmergencyChecker.ConnectionEstablished += OnConnectionEstablished;
+
+            _notifyIcon.Click += OnNotifyIconClick;
         }
 
         protected override void OnClosed(EventArgs e)
@@ -46,6 +57,7 @@ namespace IxveLor.Views
             EmergencyChecker.EmergenciesResolved -= OnEmergenciesResolved;
             EmergencyChecker.ConnectionLost -= OnConnectionLost;
             EmergencyChecker.ConnectionEstablished -= OnConnectionEstablished;
+            _notifyIcon.Dispose();
 
             base.OnClosed(e);
         }
@@ -167,7 +179,16 @@ namespace IxveLor.Views
                 ShowInTaskbar = false;
                 WindowState = WindowState.Normal;
                 Hide();
+                _notifyIcon.Visible = true;
             }
+        }
+
+        private void OnNotifyIconClick(object? sender, EventArgs e)
+        {
+            ShowInTaskbar = true;
+            Show();
+            Activate();
+            _notifyIcon.Visible = false;
         }
 
         private void OnClosing(object? sender, CancelEventArgs e)
@@ -196,6 +217,7 @@ namespace IxveLor.Views
             {
                 ShowInTaskbar = false;
                 this.Hide();
+                _notifyIcon.Visible = true;
                 return;
             }
 

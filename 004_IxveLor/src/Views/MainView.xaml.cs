@@ -63,8 +63,8 @@ namespace IxveLor.Views
         }
 
         /// <summary>
-        /// On log off the emergency checks stop, the alert window and this window close and the
-        /// sign-in window opens.
+        /// On log off the emergency checks stop, the alert window is hidden, this window closes and
+        /// the sign-in window opens.
         /// </summary>
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {

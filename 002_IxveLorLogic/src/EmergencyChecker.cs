@@ -29,6 +29,9 @@ namespace IxveLor.Logic
         // False until the first active emergency list has been reported
         private bool _wasEmergencyWindowDisplayedBefore;
 
+        // 1 while a poll is in flight; a tick that comes meanwhile is skipped
+        private int _isPolling;
+
         public event Action<ActiveEmergency[], bool> ActiveEmergenciesReceived;
 
         public event Action EmergenciesResolved;
@@ -78,15 +81,29 @@ namespace IxveLor.Logic
         }
 
         /// <summary>
-        /// Runs as async void from the timer: an exception from the request is not caught here, and
-        /// a slow request can overlap the next tick, so events may be raised on different threads.
+        /// Runs as async void from the timer: an exception from the request is not caught here. A
+        /// tick that comes while a slow request is still in flight is skipped, so polls never
+        /// overlap.
         /// </summary>
         private async void GetActiveEmergenciesAsync(object? state)
         {
+            if (Interlocked.Exchange(ref _isPolling, 1) == 1)
+            {
+                return;
+            }
+
             GetEmergenciesApiResponse response = await _apiClient.GetEmergenciesAsync();
 
-            // A null result, as on a failed request, is treated like an empty list, so it can
-            // raise EmergenciesResolved.
+            // A failed request changes nothing: the emergencies last seen stay active until a poll
+            // says otherwise.
+            if (!response.IsSucceeded)
+            {
+                Interlocked.Exchange(ref _isPolling, 0);
+
+                return;
+            }
+
+            // A null result is treated like an empty list, so it can raise EmergenciesResolved.
             if (response.Result == null || response.Result.Length == 0)
             {
                 if (_hadPreviousEmergency)
@@ -114,6 +131,8 @@ namespace IxveLor.Logic
                     _wasEmergencyWindowDisplayedBefore = true;
                 }
             }
+
+            Interlocked.Exchange(ref _isPolling, 0);
         }
 
         private void OnConnectionLost()

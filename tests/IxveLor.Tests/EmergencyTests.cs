@@ -90,6 +90,14 @@ public class EmergencyTests
         Assert.Equal("1:Fire new", Poll($"[{fire}]"));
         Assert.Equal("1:Fire,2:Medical new", Poll($"[{fire},{medical}]"));
         Assert.Equal("2:Medical,1:Fire same", Poll($"[{medical},{fire}]"));
+
+        // A failed poll neither resolves the emergencies nor makes them new again.
+        harness.Api.Reply("GET /v3/platform/7/emergency-list", """{"Message":"Server error"}""", System.Net.HttpStatusCode.InternalServerError);
+        int sent = harness.Api.Sent.Count;
+        harness.Checker.Start();
+        Assert.True(SpinWait.SpinUntil(() => harness.Api.Sent.Count > sent, TimeSpan.FromSeconds(10)));
+        Thread.Sleep(100);
+        Assert.Equal("2:Medical,1:Fire same", Poll($"[{medical},{fire}]"));
         Assert.Equal("resolved", Poll("[]"));
         harness.Checker.Stop();
         Assert.Equal("/v3/platform/7/emergency-list", harness.Api.Sent.Last().PathAndQuery);

@@ -159,12 +159,19 @@ public class ApiClient
         // header.
         _httpClient.DefaultRequestHeaders.Authorization = BasicAuthorization(user.Token);
 
-        // A failed refresh still returns Authenticated below, with CurrentUser left null.
         await RefreshUserAsync(new GetUserDetailsApiRequest
         {
             Make = DeviceHelper.GetDeviceMake(),
             Model = DeviceHelper.GetDeviceModel()
         }, user.Id);
+
+        // Without the user's details there is no usable session, so a failed refresh is a failed
+        // login and the token is dropped.
+        if (CurrentUser == null)
+        {
+            Logout();
+            return LoginResponse(LoginOutcome.Failed, error: "Sign-in is temporarily unavailable. Please try again.");
+        }
 
         return LoginResponse(LoginOutcome.Authenticated, user: user);
     }
@@ -309,16 +316,17 @@ public class ApiClient
         Log.Information("Attempting automatic login with token for user ID {UserId}", userId);
 
         // The token is placed in the header as given, with no Base64 step, unlike
-        // BasicAuthorization.
+        // BasicAuthorization: the remembered token is stored already Base64-encoded.
         _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", token);
+        CurrentUser = null;
 
         await RefreshUserAsync(new GetUserDetailsApiRequest
         {
             Make = DeviceHelper.GetDeviceMake(),
             Model = DeviceHelper.GetDeviceModel()
         }, userId);
-        // Success depends only on CurrentUser, so a previous user left over from before would also
-        // count.
+        // Success depends only on CurrentUser, which was cleared above, so only this user's
+        // details count.
         var response = CurrentUser != null
             ? BaseApiResponse.Succeeded()
             : BaseApiResponse.Failed("Automatic login failed");

@@ -58,9 +58,10 @@ namespace IxveLor.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Only Visible maps back to true. The invert parameter is not applied on the way back.
+            // Visible maps back to true, or to false with "invert=true": the parameter is read the
+            // same way as in Convert, by converting true with it.
             if (value is Visibility visibility)
-                return visibility == Visibility.Visible;
+                return (visibility == Visibility.Visible) == (Convert(true, targetType, parameter, culture) is Visibility.Visible);
             return false;
         }
     }

@@ -110,11 +110,11 @@ namespace IxveLor.ViewModels
                 Interval = TimeSpan.FromMilliseconds(100)
             };
 
-            // The timer stops itself only once details load. Until then it keeps rewriting Details
-            // every 100 ms.
+            // The timer stops itself once loading ends, when details load or the request fails.
+            // Until then it keeps rewriting Details every 100 ms.
             loadingTimer.Tick += (s, e) =>
             {
-                if (DetailsLoaded)
+                if (!DetailsLoading)
                 {
                     loadingTimer.Stop();
                 }

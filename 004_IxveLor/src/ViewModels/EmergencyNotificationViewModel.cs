@@ -64,7 +64,7 @@ namespace IxveLor.ViewModels
 			// The snapshot has to be taken before ActiveEmergencies is replaced, because the
 			// setter swaps the collection. Duplicate Ids in the current list would make
 			// ToDictionary throw.
-			_previousEmergencies = ActiveEmergencies.ToDictionary(ae => ae.Id, ae => (ae.Details, ae.DetailsVisible));
+			_previousEmergencies = ActiveEmergencies.ToDictionary(ae => ae.Id, ae => (ae.DetailsLoaded ? ae.Details : null, ae.DetailsVisible));
 			ActiveEmergencies = new ObservableCollection<ActiveEmergencyViewModel>(emergencies);
 
 			// On the first call the snapshot is empty and nothing is restored.
@@ -74,8 +74,9 @@ namespace IxveLor.ViewModels
 				foreach (var existingActiveEmergency in existingActiveEmergencies)
 				{
 					(string details, bool detailsVisible) previousDetails = _previousEmergencies[existingActiveEmergency.Id];
-					// Entries whose details were never loaded are left in their new state so they
-					// can still be fetched later.
+					// Entries whose details were never loaded (or are still loading, their text only
+					// the loading animation) are left in their new state so they can still be
+					// fetched later.
 					if (previousDetails.details != null)
 					{
 						existingActiveEmergency.Details = previousDetails.details;
@@ -137,10 +138,11 @@ namespace IxveLor.ViewModels
 
 			activeEmergency.DetailsLoading = true;
 			ManagerResult<EmergencyDetailsApiModel[]> response = await _appManager.GetEmergencyDetailsAsync(activeEmergency.Id);
-			// On failure DetailsLoading stays true and DetailsLoaded stays false, so later calls
-			// return early and do not retry.
+			// On failure loading ends with nothing loaded, so expanding the details again retries.
 			if (!response.IsSucceeded)
 			{
+				activeEmergency.DetailsLoading = false;
+				activeEmergency.Details = null;
 				MessageBox.Show(response.Message, "IxveLor", MessageBoxButton.OK, MessageBoxImage.Error);
 				return;
 			}

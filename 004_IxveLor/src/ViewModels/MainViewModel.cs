@@ -207,7 +207,7 @@ namespace IxveLor.ViewModels
 			{
 				// Poly is read as a quoted "a, b" pair, with quotes removed and the parts split on
 				// commas. The first part becomes Latitude and the second Longitude. A value with
-				// no comma makes [1] throw.
+				// no comma leaves Longitude null.
 				var locationWithInverseCoordinates = l.Poly?.Replace("\"", "").Split(",");
 
 				return new LocationModel
@@ -215,7 +215,7 @@ namespace IxveLor.ViewModels
 					Id = l.Id,
 					Name = l.LocaName,
 					Latitude = locationWithInverseCoordinates?[0].Trim(),
-					Longitude = locationWithInverseCoordinates?[1].Trim()
+					Longitude = locationWithInverseCoordinates?.ElementAtOrDefault(1)?.Trim()
 				};
 			}) ?? new List<LocationModel>());
 
@@ -230,7 +230,9 @@ namespace IxveLor.ViewModels
 			// flight.
 			TimerStop();
 
-			ManagerResult response = await _appManager.DeclareEmergencyAsync(Organization.Id, Category.Id, Location);
+			// With no categories loaded (their request failed) the declaration goes without one,
+			// as with the "Select" entry.
+			ManagerResult response = await _appManager.DeclareEmergencyAsync(Organization.Id, Category?.Id ?? "", Location);
 			IsProcessing = false;
 
 			if (response.IsSucceeded)

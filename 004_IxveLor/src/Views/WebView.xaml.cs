@@ -31,9 +31,9 @@ namespace IxveLor.Views
                 // renders.
                 web.Source = new Uri(this._url);
             }
-            catch
+            catch (Exception ex)
             {
-                // Ignore
+                MessageBox.Show("Error opening page: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

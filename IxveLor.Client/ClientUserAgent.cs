@@ -1,4 +1,5 @@
 using System.Reflection;
+using IxveLor.Common.Constants;
 
 namespace IxveLor.Client;
 
@@ -11,7 +12,7 @@ public static class ClientUserAgent
     /// User-Agent for this application instance, reporting the running OS version.
     /// </summary>
     public static string Current => Build(
-        product: "IxveLorNotify-Windows",
+        product: ApplicationConstants.UserAgentProduct,
         appVersion: Assembly.GetEntryAssembly()?.GetName().Version,
         osVersion: Environment.OSVersion.Version
     );

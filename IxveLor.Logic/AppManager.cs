@@ -6,6 +6,7 @@ using IxveLor.Client.Models;
 using IxveLor.Client.Requests;
 using IxveLor.Client.Responses;
 using IxveLor.Client.Responses.Base;
+using IxveLor.Common.Constants;
 using IxveLor.Common.Helpers;
 
 namespace IxveLor.Logic
@@ -72,7 +73,7 @@ namespace IxveLor.Logic
 
             var loginRequest = new LoginApiRequest
             {
-                Login = new LoginApiModel { UserName = userName, Password = password, Context = "Windows-App" }
+                Login = new LoginApiModel { UserName = userName, Password = password, Context = ApplicationConstants.Context }
             };
 
             var response = await _apiClient.LoginAsync(loginRequest);
@@ -311,8 +312,8 @@ namespace IxveLor.Logic
                     Lat = location?.Latitude,
                     Lon = location?.Longitude,
                     AppVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(),
-                    DeviceId = 9999999,
-                    WsName = "PCSIWindows"
+                    DeviceId = ApplicationConstants.DeviceId,
+                    WsName = ApplicationConstants.WsName
                 },
                 OrganisationId = organisationId
             };

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
+using IxveLor.Common.Constants;
 using IxveLor.ViewModels;
 using IxveLor.Windows;
 using Microsoft.Extensions.DependencyInjection;
@@ -55,7 +56,7 @@ namespace IxveLor.Views
         {
             var w = new WebView("Terms Agreement");
             // Opens a modal window that loads the terms page.
-            w.ShowFromUrl("https://www.vendor.example/app-terms-of-use");
+            w.ShowFromUrl(ApplicationLinks.TermsAndConditionsLink);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Media;
 using System.Windows;
+using IxveLor.Common.Constants;
 using IxveLor.Logic;
 using IxveLor.Logic.Models;
 using IxveLor.Windows;
@@ -156,13 +157,13 @@ namespace IxveLor.Views
         private void HelpClick(object sender, RoutedEventArgs e)
         {
             var w = new WebView("Help");
-            w.ShowFromUrl("https://www.vendor.example/contact-us");
+            w.ShowFromUrl(ApplicationLinks.HelpLink);
         }
 
         private void LegalClick(object sender, RoutedEventArgs e)
         {
             var w = new WebView("Legal");
-            w.ShowFromUrl("https://www.vendor.example/privacy");
+            w.ShowFromUrl(ApplicationLinks.LegalLink);
         }
 
         private void QuitClick(object sender, RoutedEventArgs e)

@@ -323,7 +323,7 @@ namespace IxveLor.Logic
             return !response.IsSucceeded ? new ManagerResult(false, response.ErrorMessage) : new ManagerResult();
         }
 
-        public async Task<ManagerResult<Client.Models.EmergencyDetailsApiModel[]>> GetEmergencyDetailsAsync(
+        public async Task<ManagerResult<EmergencyDetailsApiModel[]>> GetEmergencyDetailsAsync(
             int emergencyId)
         {
             var response = await _apiClient.GetEmergencyDetailsAsync(emergencyId);
@@ -331,14 +331,14 @@ namespace IxveLor.Logic
             return HandleApiResponse(response);
         }
 
-        public async Task<ManagerResult<Client.Models.OrganizationApiModel[]>> GetOrganizationsAsync()
+        public async Task<ManagerResult<OrganizationApiModel[]>> GetOrganizationsAsync()
         {
             var response = await _apiClient.GetOrganizationsAsync();
 
             return HandleApiResponse(response);
         }
 
-        public async Task<ManagerResult<Client.Models.LocationApiModel[]>> GetLocationsAsync(string organisationId)
+        public async Task<ManagerResult<LocationApiModel[]>> GetLocationsAsync(string organisationId)
         {
             var request = new GetLocationsApiRequest { OrganisationId = organisationId };
 
@@ -347,7 +347,7 @@ namespace IxveLor.Logic
             return HandleApiResponse(response);
         }
 
-        public async Task<ManagerResult<Client.Models.CategoryApiModel[]>> GetCategoriesAsync(string organisationId)
+        public async Task<ManagerResult<CategoryApiModel[]>> GetCategoriesAsync(string organisationId)
         {
             var request = new GetCategoriesApiRequest { OrganisationId = organisationId };
 
@@ -375,9 +375,7 @@ namespace IxveLor.Logic
 
             var response = await _apiClient.PostFeedbackAsync(postFeedbackApiRequest);
 
-            // The explicit type argument lets the typed result convert to the untyped
-            // ManagerResult this method returns.
-            return HandleApiResponse<string>(response);
+            return HandleApiResponse(response);
         }
 
         public async Task<ManagerResult<string>> ChangePasswordAsync(string newPassword, string oldPassword)
@@ -420,7 +418,7 @@ namespace IxveLor.Logic
             }
         }
 
-        public Client.Models.UserDetailsApiModel GetUser()
+        public UserDetailsApiModel GetUser()
         {
             return _apiClient.CurrentUser;
         }

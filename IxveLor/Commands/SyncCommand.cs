@@ -90,10 +90,8 @@ namespace IxveLor.Commands
         {
             // A parameter that is not a T is never executable. A null parameter always fails this
             // test, even for reference types.
-            var val = parameter is T;
-            if (val)
+            if (parameter is T param)
             {
-                var param = (T)parameter;
                 return !_isExecuting && (_canExecute?.Invoke(param) ?? true);
             }
             else
@@ -104,11 +102,9 @@ namespace IxveLor.Commands
 
         public void Execute(object parameter)
         {
-            var val = parameter is T;
             // A parameter of the wrong type is ignored silently rather than throwing.
-            if (val)
+            if (parameter is T param)
             {
-                var param = (T)parameter;
                 if (CanExecute(param))
                 {
                     try

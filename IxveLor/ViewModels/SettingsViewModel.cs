@@ -59,7 +59,7 @@ namespace IxveLor.ViewModels
 
 		private BitmapImage GetUserImage()
 		{
-			Byte[]? imageBytes = _appManager.GetUserImage();
+			byte[]? imageBytes = _appManager.GetUserImage();
 			if (imageBytes == null || imageBytes.Length == 0)
 				return null;
 

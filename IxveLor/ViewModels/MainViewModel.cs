@@ -208,14 +208,14 @@ namespace IxveLor.ViewModels
 				// Poly is read as a quoted "a, b" pair, with quotes removed and the parts split on
 				// commas. The first part becomes Latitude and the second Longitude. A value with
 				// no comma leaves Longitude null.
-				var locationWithInverseCoordinates = l.Poly?.Replace("\"", "").Split(",");
+				var coordinates = l.Poly?.Replace("\"", "").Split(",");
 
 				return new LocationModel
 				{
 					Id = l.Id,
 					Name = l.LocaName,
-					Latitude = locationWithInverseCoordinates?[0].Trim(),
-					Longitude = locationWithInverseCoordinates?.ElementAtOrDefault(1)?.Trim()
+					Latitude = coordinates?[0].Trim(),
+					Longitude = coordinates?.ElementAtOrDefault(1)?.Trim()
 				};
 			}) ?? new List<LocationModel>());
 

@@ -54,9 +54,9 @@ namespace IxveLor.Views
 
         private void TermsAndConditionsClick(object sender, RoutedEventArgs e)
         {
-            var w = new WebView("Terms Agreement");
+            var webView = new WebView("Terms Agreement");
             // Opens a modal window that loads the terms page.
-            w.ShowFromUrl(ApplicationLinks.TermsAndConditionsLink);
+            webView.ShowFromUrl(ApplicationLinks.TermsAndConditionsLink);
         }
     }
 }

@@ -139,8 +139,8 @@ namespace IxveLor.Views
                 return;
             }
 
-            var f = Program.ServiceProvider.GetRequiredService<ContactUsView>();
-            f.ShowDialog();
+            var contactUsView = Program.ServiceProvider.GetRequiredService<ContactUsView>();
+            contactUsView.ShowDialog();
         }
 
         private void SettingsClick(object sender, RoutedEventArgs e)
@@ -150,20 +150,20 @@ namespace IxveLor.Views
                 return;
             }
 
-            var f = Program.ServiceProvider.GetRequiredService<SettingsView>();
-            f.ShowDialog();
+            var settingsView = Program.ServiceProvider.GetRequiredService<SettingsView>();
+            settingsView.ShowDialog();
         }
 
         private void HelpClick(object sender, RoutedEventArgs e)
         {
-            var w = new WebView("Help");
-            w.ShowFromUrl(ApplicationLinks.HelpLink);
+            var webView = new WebView("Help");
+            webView.ShowFromUrl(ApplicationLinks.HelpLink);
         }
 
         private void LegalClick(object sender, RoutedEventArgs e)
         {
-            var w = new WebView("Legal");
-            w.ShowFromUrl(ApplicationLinks.LegalLink);
+            var webView = new WebView("Legal");
+            webView.ShowFromUrl(ApplicationLinks.LegalLink);
         }
 
         private void QuitClick(object sender, RoutedEventArgs e)

@@ -35,8 +35,7 @@ namespace IxveLor.Logic.Models
         }
 
         /// <summary>
-        /// Success with data; the base defaults leave IsSucceeded false and Message null here, so
-        /// success is not set on this path.
+        /// Success with data; the implicit base() sets IsSucceeded true and Message empty.
         /// </summary>
         public ManagerResult(T data)
         {

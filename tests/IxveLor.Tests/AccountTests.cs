@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace IxveLor.Tests;
 
 /// <summary>
-/// Jobs 9 and 10: contact us, the profile image, the password and the alert-sound setting.
+/// Contact us, the profile image, the password and the alert-sound setting.
 /// </summary>
 public class AccountTests
 {

@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace IxveLor.Tests;
 
 /// <summary>
-/// Jobs 5-8: the main form's lists, declaring an emergency, the alerts and the connection state.
+/// The main form's lists, declaring an emergency, the alerts and the connection state.
 /// </summary>
 public class EmergencyTests
 {

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 namespace IxveLor.Tests;
 
 /// <summary>
-/// Jobs 2-4 and 11: sign in, two-step sign-in, stay signed in, log off.
+/// Sign in, two-step sign-in, stay signed in, log off.
 /// </summary>
 public class SignInTests
 {

@@ -5,7 +5,7 @@ using System.Net;
 namespace IxveLor.Tests;
 
 /// <summary>
-/// Job 1's housekeeping, and the client's rules under every call: its User-Agent and the error text
+/// The start's housekeeping, and the client's rules under every call: its User-Agent and the error text
 /// it takes from a reply.
 /// </summary>
 public class StartupTests
